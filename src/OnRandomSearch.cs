@@ -1,0 +1,88 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+public class OnRandomSearch : EnemyActions
+{
+    public Transform enemy;
+    public float moveSpeed = 2f;
+    public float minChangeTime = 1f;
+    public float maxChangeTime = 3f;
+    public bool horizontalOnly = true;
+    private EnemyLogic enemyLogic;
+    private Vector3 moveDirection;
+    private float nextChangeTime;
+    private void Awake()
+    {
+        enemyLogic = GetComponentInParent<EnemyLogic>();
+    }
+    
+    
+    /// <summary>
+    /// Runs every frame; movement is applied only while wandering.
+    /// </summary>
+    private void Update()
+    {
+        if (enemyLogic.currentState == EnemyLogic.State.OnRandomSearch)
+        {
+            InstructionEnter();
+            return;
+        }
+        else if (enemyLogic.currentState != EnemyLogic.State.OnRandomSearch)
+        {
+            InstructionExit();
+        }
+    }
+
+   
+
+   
+
+
+    /// <summary>
+    /// Any collider leaving, not only the player, returns the enemy to wandering.
+    /// </summary>
+    private void OnTriggerExit(Collider other)
+    {
+        enemyLogic.currentState = EnemyLogic.State.OnRandomSearch;
+
+    }
+
+    public override void InstructionEnter()
+    {
+        // Cambia direzione se necessario
+        if (Time.time >= nextChangeTime)
+        {
+            InstructionBody();
+        }
+
+        // Movimento
+        Vector3 movement = moveDirection.normalized * moveSpeed * Time.deltaTime;
+
+        if (horizontalOnly)
+        {
+            // Flattening after normalising shortens the step when the random direction points up
+            // or down.
+            movement.y = 0f;
+        }
+
+        enemy.transform.position += movement;
+    }
+
+    public override void InstructionBody()
+    {
+        // Nuova direzione casuale
+        moveDirection = Random.insideUnitSphere;
+
+        // Prossimo cambio casuale
+        nextChangeTime = Time.time +
+            Random.Range(minChangeTime, maxChangeTime);
+
+        // Ruota il modello
+        enemy.transform.LookAt(transform.position + moveDirection);
+    }
+
+    public override void InstructionExit()
+    {
+
+    }
+}

@@ -51,6 +51,7 @@ public class GameManager : MonoBehaviour
         }
 
         inst = this;
+        DontDestroyOnLoad(gameObject);
 
         SceneManager.sceneLoaded += OnSceneLoaded;
     }

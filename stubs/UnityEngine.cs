@@ -339,7 +339,7 @@ namespace UnityEngine
         public Transform parent
         {
             get => _parent;
-            set
+            internal set
             {
                 _parent?.children.Remove(this);
                 _parent = value;

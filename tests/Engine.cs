@@ -25,6 +25,7 @@ public abstract class EngineTest : IDisposable
     {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent);
+        go.transform.localPosition = Vector3.zero;
         go.SetActive(false);
         var c = go.AddComponent<T>();
         setup?.Invoke(c);

@@ -29,6 +29,7 @@ public class OnAttackMode : EnemyActions
         if (other.CompareTag("Player"))
         {
             enemyLogic.currentState = EnemyLogic.State.OnAttackStatus;
+            StopAllCoroutines();
             InstructionEnter();
         }
     }
@@ -50,11 +51,9 @@ public class OnAttackMode : EnemyActions
         if (enemyLogic.currentState == EnemyLogic.State.OnAttackStatus)
         {
             StartCoroutine(Animazione());
+            // Schedules the next cycle only while still attacking; a re-entry restarts the loop.
+            InstructionBody();
         }
-
-        // Schedules the next cycle even when the state has changed, so the two-second loop keeps
-        // running indefinitely after leaving.
-        InstructionBody();
 
     }
 

@@ -58,13 +58,6 @@ public class OnRandomSearch : EnemyActions
         // Movimento
         Vector3 movement = moveDirection.normalized * moveSpeed * Time.deltaTime;
 
-        if (horizontalOnly)
-        {
-            // Flattening after normalising shortens the step when the random direction points up
-            // or down.
-            movement.y = 0f;
-        }
-
         enemy.transform.position += movement;
     }
 
@@ -72,6 +65,7 @@ public class OnRandomSearch : EnemyActions
     {
         // Nuova direzione casuale
         moveDirection = Random.insideUnitSphere;
+        if (horizontalOnly) moveDirection.y = 0f;
 
         // Prossimo cambio casuale
         nextChangeTime = Time.time +

@@ -49,8 +49,7 @@ public class OnVisionAggro : EnemyActions
         agent.SetDestination(player.position);
         agent.isStopped = false; 
         agent.speed = 2f;
-        // False whenever this runs from Update, so the stop branch is only reached on direct calls
-        // in another state.
+        // False whenever this runs from Update; InstructionExit stops the agent in other states.
         if (enemyLogic.currentState != EnemyLogic.State.OnVisionAggro)
         {
             Debug.Log("if");
@@ -68,6 +67,6 @@ public class OnVisionAggro : EnemyActions
 
     public override void InstructionExit()
     {
-
+        InstructionBody();
     }
 }

@@ -17,10 +17,10 @@ public class SetVolume : MonoBehaviour
     {
         // Log10 of zero is negative infinity, so the slider minimum should stay above zero; 0.5
         // gives about -6 dB.
-        mixer.audioMixer.SetFloat("MusicVolume", Mathf.Log10(sliderValue)* 20);
+        mixer.audioMixer.SetFloat("MusicVol", Mathf.Log10(sliderValue)* 20);
     }
     public void SetLevel2(float sliderValue)
     {
-        mixer2.audioMixer.SetFloat("SFXVolume", Mathf.Log10(sliderValue)* 20);
+        mixer2.audioMixer.SetFloat("SFXVol", Mathf.Log10(sliderValue)* 20);
     }
 }

@@ -637,6 +637,7 @@ namespace UnityEngine
             InputSystem.InputSystem.Clear();
             Physics.Clear();
             Application.Clear();
+            Resources.loaded.Clear();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
@@ -676,13 +677,18 @@ namespace UnityEngine
 
     public static class Resources
     {
+        /// <summary>Each asset is loaded once, until the engine is reset.</summary>
+        internal static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
         /// <summary>An AudioMixer from Resources/&lt;path&gt;.mixer beside the program (one
         /// exposed parameter a line, Name=decibels); null when absent.</summary>
         public static T Load<T>(string path) where T : Object
         {
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".mixer");
             if (!typeof(T).IsAssignableFrom(typeof(AudioMixer)) || !File.Exists(file)) return null;
+            if (loaded.TryGetValue(path, out var asset)) return asset as T;
             var mixer = new AudioMixer { name = path };
+            loaded[path] = mixer;
             foreach (var line in File.ReadAllLines(file))
             {
                 var parts = line.Split('=');

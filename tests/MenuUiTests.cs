@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -115,7 +114,7 @@ public class MenuUiTests : EngineTest
     [Fact]
     public void SetVolumeLevelsAreWhatTheSettingsRead()
     {
-        var mixer = (AudioMixer)typeof(UserGameSettings).GetField("_mixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UserGameSettings.Instance);
+        var mixer = Resources.Load<AudioMixer>("Master");
         var v = Spawn<SetVolume>("Volume", v => v.mixer = v.mixer2 = new AudioMixerGroup { audioMixer = mixer });
         v.SetLevel(0.5f);
         v.SetLevel2(0.1f);

@@ -246,32 +246,24 @@ namespace DG.Tweening
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
             => new Tweener(duration, target, () => { var s = target.localPosition; return e => target.localPosition = Vector3.LerpUnclamped(s, endValue, e); });
 
-        /// <summary>Fast takes the shortest way; FastBeyond360 turns through every degree between the angles.</summary>
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-            => new Tweener(duration, target, () =>
-            {
-                if (mode == RotateMode.FastBeyond360)
-                {
-                    var s = target.eulerAngles;
-                    return e => target.rotation = Quaternion.Euler(Vector3.LerpUnclamped(s, endValue, e));
-                }
-                var q = target.rotation;
-                return e => target.rotation = Quaternion.Slerp(q, Quaternion.Euler(endValue), e);
-            });
+            => Rotate(target, false, endValue, duration, mode);
 
         public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration)
             => new Tweener(duration, target, () => { var s = target.rotation; return e => target.rotation = Quaternion.Slerp(s, endValue, e); });
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+            => Rotate(target, true, endValue, duration, mode);
+
+        /// <summary>Fast takes the shortest way; FastBeyond360 turns through every degree between the angles.</summary>
+        static Tweener Rotate(Transform target, bool local, Vector3 endValue, float duration, RotateMode mode)
             => new Tweener(duration, target, () =>
             {
-                if (mode == RotateMode.FastBeyond360)
-                {
-                    var s = target.localEulerAngles;
-                    return e => target.localRotation = Quaternion.Euler(Vector3.LerpUnclamped(s, endValue, e));
-                }
-                var q = target.localRotation;
-                return e => target.localRotation = Quaternion.Slerp(q, Quaternion.Euler(endValue), e);
+                void Set(Quaternion r) { if (local) target.localRotation = r; else target.rotation = r; }
+                var q = local ? target.localRotation : target.rotation;
+                var s = q.eulerAngles;
+                if (mode == RotateMode.FastBeyond360) return e => Set(Quaternion.Euler(Vector3.LerpUnclamped(s, endValue, e)));
+                return e => Set(Quaternion.Slerp(q, Quaternion.Euler(endValue), e));
             });
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)

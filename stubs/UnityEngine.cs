@@ -485,10 +485,7 @@ namespace UnityEngine
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
     }
 
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-    }
+    public sealed class CanvasGroup : Behaviour { }
 
     public static class Time
     {
@@ -659,7 +656,7 @@ namespace UnityEngine
         internal static void Clear() => quitting = null;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

@@ -109,7 +109,7 @@ namespace UnityEngine.InputSystem
             actuated = driver != null;
             if (!actuated) { if (wasActuated) Cancel(new Control(path)); return; }
             if (type == InputActionType.Button && wasActuated) return;
-            var control = driver == binding && InputSystem.Read(path).sqrMagnitude > 0f ? path : driver.Paths.First(p => InputSystem.Read(p).sqrMagnitude > 0f);
+            var control = InputSystem.Read(path).sqrMagnitude > 0f ? path : driver.Paths.First(p => InputSystem.Read(p).sqrMagnitude > 0f);
             value = driver.Value();
             performed?.Invoke(new CallbackContext(new Control(control), value));
         }

@@ -133,7 +133,7 @@ namespace UnityEngine
             if (_enabled && !destroyed && !go.destroyed) TurnOn();
         }
 
-        void TurnOn()
+        internal void TurnOn()
         {
             live = true;
             Send("OnEnable");
@@ -215,7 +215,7 @@ namespace UnityEngine
                     if (c.destroyed) continue;
                     if (was) c.Sleep();
                     else if (!c.awoken) c.Wake();
-                    else if (c is Behaviour b && b.enabled) { b.live = true; c.Send("OnEnable"); }
+                    else if (c is Behaviour b && b.enabled) b.TurnOn();
                 }
             }
         }
@@ -280,7 +280,7 @@ namespace UnityEngine
 
         GameObject CopyTree(Transform parent, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(name + (parent == null ? "(Clone)" : "")) { tag = tag, layer = layer, activeSelf = false };
+            var copy = new GameObject(name + (parent == null ? "(Clone)" : "")) { tag = tag, layer = layer };
             map[this] = copy;
             map[transform] = copy.transform;
             copy.transform.parent = parent;

@@ -9,7 +9,7 @@ public class DANNOTANTO : MonoBehaviour
         {
             // Sets health to zero directly; no health UI refresh is triggered here, unlike
             // DamageZone.
-            gameManager.currentHealth = 0;
+            GameManager.inst.currentHealth = 0;
         }
     }
 }

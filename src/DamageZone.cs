@@ -16,7 +16,7 @@ public class DamageZone : MonoBehaviour
     public IEnumerator Danni()
     {
         // One point per entry; the decrement has no lower bound, so health can go below zero.
-        GameManager.currentHealth--;
+        GameManager.inst.currentHealth--;
         GameManager.inst.UpdateHealthUI();
         // Disabling the collider blocks re-entry hits for two seconds, counted in real time so
         // timeScale does not stretch it.

@@ -43,6 +43,11 @@ public class Mask3D : MonoBehaviour
 
     private void Start()
     {
+        if (maskVolume) maskVolume.gameObject.SetActive(false);
+        
+        FindTaggedObjects();
+        SetInitialState();
+
         if (GameManager.inst != null && !GameManager.inst.hasMask)
         {
             if (mask3DModel) mask3DModel.SetActive(false);
@@ -50,11 +55,6 @@ public class Mask3D : MonoBehaviour
             this.enabled = false; 
             return;
         }
-
-        if (maskVolume) maskVolume.gameObject.SetActive(false);
-        
-        FindTaggedObjects();
-        SetInitialState();
 
         if (mask3DModel)
         {

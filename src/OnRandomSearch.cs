@@ -39,11 +39,12 @@ public class OnRandomSearch : EnemyActions
 
 
     /// <summary>
-    /// Any collider leaving, not only the player, returns the enemy to wandering.
+    /// Only the player leaving returns the enemy to wandering.
     /// </summary>
     private void OnTriggerExit(Collider other)
     {
-        enemyLogic.currentState = EnemyLogic.State.OnRandomSearch;
+        if (other.CompareTag("Player"))
+            enemyLogic.currentState = EnemyLogic.State.OnRandomSearch;
 
     }
 

@@ -183,8 +183,8 @@ public class UIListMenu : MonoBehaviour
     {
         if (optionsMenuPrefab != null)
         {
-            // Only navigation is disabled; select stays enabled while options are open.
             navigateAction.Disable();
+            selectAction.Disable();
 
             GameObject instance = Instantiate(optionsMenuPrefab);
             Debug.Log("Instantiated Options Menu Prefab.");
@@ -204,6 +204,7 @@ public class UIListMenu : MonoBehaviour
                 // With no OptionsUI there is no close event to turn navigation back on, so it is
                 // restored here.
                 navigateAction.Enable();
+                selectAction.Enable();
             }
         }
     }
@@ -214,6 +215,7 @@ public class UIListMenu : MonoBehaviour
         {
             // Disable navigation
             navigateAction.Disable();
+            selectAction.Disable();
 
             // 1. INSTANTIATE
             GameObject instance = Instantiate(creditsPrefab);
@@ -232,6 +234,7 @@ public class UIListMenu : MonoBehaviour
 
             // This is reached only when the credits prefab has no CreditsUI.
             navigateAction.Enable();
+            selectAction.Enable();
         }
     }
 
@@ -244,6 +247,7 @@ public class UIListMenu : MonoBehaviour
     {
         // 1. Restore Inputs (Control back to Fan Menu)
         navigateAction.Enable();
+        selectAction.Enable();
 
         // 4. FOCUS RESTORATION (Interactivity)
         // Only now do we let the user click/navigate again.
@@ -255,6 +259,7 @@ public class UIListMenu : MonoBehaviour
     {
         // 1. Restore Inputs (Control back to Fan Menu)
         navigateAction.Enable();
+        selectAction.Enable();
 
         // 4. FOCUS RESTORATION (Interactivity)
         // Only now do we let the user click/navigate again.

@@ -93,6 +93,7 @@ public class Ventaglio : MonoBehaviour
         if (fanModel != null)
         {
             fanModel.SetActive(true);
+            ToggleFanMesh(true);
             fanModel.transform.localScale = Vector3.zero; // Partiamo da invisibile
             
             // 1. Animazione di crescita (Scale Up) con "Back" ease per un effetto elastico

@@ -80,7 +80,7 @@ public class EnemyTests : EngineTest
     }
 
     [Fact]
-    public void ChasesThePlayerAtSpeedTwoUntilAnyColliderLeavesItsSight()
+    public void ChasesThePlayerAtSpeedTwoUntilItLeavesItsSight()
     {
         Build();
         var crate = Spawn<BoxCollider>("Crate").transform;
@@ -98,6 +98,8 @@ public class EnemyTests : EngineTest
         }
         crate.position = new Vector3(0, 50, 0);
         EngineLoop.Frame(F);
+        Assert.Equal(S.OnVisionAggro, e.currentState);
+        Near(30f);
         Assert.Equal(S.OnRandomSearch, e.currentState);
         w.moveSpeed = 0f;
         var at = e.transform.position;

@@ -119,9 +119,10 @@ public class InputTests : EngineTest
         Selected(m, 3);
         Keys("s", "downArrow", "enter");
         var options = Find<OptionsUI>();
-        Keys("s");
+        Keys("s", "enter");
         Selected(m, 1);
-        Keys("<Gamepad>/buttonEast", "s", "space", "w");
+        Assert.Single(Object.FindObjectsByType<OptionsUI>(FindObjectsSortMode.None));
+        Keys("<Gamepad>/buttonEast", "s", "space", "w", "enter");
         Assert.False(options);
         Selected(m, 2);
         Find<CreditsUI>().CloseMenu();

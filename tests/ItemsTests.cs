@@ -180,13 +180,16 @@ public class ItemsTests : EngineTest, System.IDisposable
         var gm = GM(false);
         var m = Mask(out _);
         var model = Model;
-        var m3 = Spawn<Mask3D>("Mask3D", k => k.mask3DModel = model);
+        var spirit = Spawn<MeshFilter>("Spirit", s => s.gameObject.tag = "object").gameObject;
+        var v = Spawn<Volume>("Vol");
+        var m3 = Spawn<Mask3D>("Mask3D", k => { k.mask3DModel = model; k.maskVolume = v; k.objectsToSee = new[] { Model }; });
         var fan = Spawn<Ventaglio>("Fan");
         var fan3 = Spawn<Ventaglio3D>("Fan3D");
         Frame(.1f);
         Press(Q);
         Press(Click);
         Assert.False(m.enabled || m3.enabled || fan.enabled || fan3.enabled || model.activeSelf || m.maskOn || m3.maskOn || !gm.fanCharged);
+        Assert.False(spirit.activeSelf || v.gameObject.activeSelf || m3.objectsToSee[0].activeSelf);
     }
 
     [Fact]
@@ -261,7 +264,7 @@ public class ItemsTests : EngineTest, System.IDisposable
         var foe = Body("enemy", 0, new Vector3(0, -3, 6));
         Run(.1f);
         Press(Click);
-        Assert.True(model.activeSelf && !gm.fanCharged);
+        Assert.True(model.activeSelf && model.GetComponent<MeshRenderer>().enabled && !gm.fanCharged);
         Zero(foe.linearVelocity);
         Assert.InRange(mat.GetFloat("_AnimTime"), .05f, .2f);
         Run(.16f);

@@ -176,20 +176,29 @@ public class PhysicsTests : EngineTest
         Assert.Equal(new[] { true, false, true, true }, new[] { stuck.useGravity, a.useGravity, b.useGravity, behind.useGravity });
     }
 
-    static GameManager Manager()
+    /// <summary>The kept GameManager, in a level loaded after it; the level's own copy, which its
+    /// inspector fields point at, destroys itself.</summary>
+    static GameManager Manager(out GameManager own)
     {
-        for (int i = 1; i <= 3; i++) Spawn<Image>("Vita" + i);
         var gm = Spawn<GameManager>("GameManager");
+        GameManager copy = null;
+        SceneManager.Register("LVL2", () =>
+        {
+            for (int i = 1; i <= 3; i++) Spawn<Image>("Vita" + i);
+            copy = Spawn<GameManager>("GameManager");
+        });
+        SceneManager.LoadScene("LVL2");
         Step();
+        own = copy;
         return gm;
     }
 
     [Fact]
     public void ThePlayerLosesHealthInHazardsAndDiesInTheDeadlyOne()
     {
-        var gm = Manager();
+        var gm = Manager(out var own);
         Trigger<Damage>(2);
-        Trigger<DANNOTANTO>(4, d => d.gameManager = gm);
+        Trigger<DANNOTANTO>(4, d => d.gameManager = own);
         var player = Player(0);
         var other = Solid<BoxCollider>(new Vector3(2, 0, 0));
         Step();
@@ -209,8 +218,8 @@ public class PhysicsTests : EngineTest
     [Fact]
     public void ADamageZoneRestsTwoRealSecondsThenHitsAgain()
     {
-        var gm = Manager();
-        var zone = Trigger<DamageZone>(0, z => { z.GameManager = gm; z.damageZone = z.GetComponent<BoxCollider>(); }).damageZone;
+        var gm = Manager(out var own);
+        var zone = Trigger<DamageZone>(0, z => { z.GameManager = own; z.damageZone = z.GetComponent<BoxCollider>(); }).damageZone;
         Player(0);
         Step();
         Assert.Equal(2, gm.currentHealth);

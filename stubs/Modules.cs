@@ -78,15 +78,19 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        /// <summary>A copy with the same listeners, for Instantiate.</summary>
-        internal UnityEventBase Copy()
+        /// <summary>A copy for Instantiate: a listener on an object of the copied hierarchy calls
+        /// its copy; the others stay.</summary>
+        internal UnityEventBase Copy(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)MemberwiseClone();
-            copy.CopyListeners();
+            copy.CopyListeners(map);
             return copy;
         }
 
-        internal abstract void CopyListeners();
+        internal abstract void CopyListeners(Dictionary<Object, Object> map);
+
+        internal static T Rebind<T>(T call, Dictionary<Object, Object> map) where T : Delegate
+            => call.Target is Object o && map.TryGetValue(o, out var to) ? (T)Delegate.CreateDelegate(typeof(T), to, call.Method) : call;
     }
 
     public class UnityEvent : UnityEventBase
@@ -94,7 +98,7 @@ namespace UnityEngine.Events
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void Invoke() { foreach (var c in calls.ToList()) c(); }
-        internal override void CopyListeners() => calls = calls.ToList();
+        internal override void CopyListeners(Dictionary<Object, Object> map) => calls = calls.Select(c => Rebind(c, map)).ToList();
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -102,7 +106,7 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void Invoke(T0 arg0) { foreach (var c in calls.ToList()) c(arg0); }
-        internal override void CopyListeners() => calls = calls.ToList();
+        internal override void CopyListeners(Dictionary<Object, Object> map) => calls = calls.Select(c => Rebind(c, map)).ToList();
     }
 }
 

@@ -316,7 +316,7 @@ namespace UnityEngine
                     var arr = (Array)a.Clone();
                     for (int i = 0; i < arr.Length; i++) arr.SetValue(Remap(arr.GetValue(i), map), i);
                     return arr;
-                case Events.UnityEventBase e: return e.Copy();
+                case Events.UnityEventBase e: return e.Copy(map);
                 default: return value;
             }
         }

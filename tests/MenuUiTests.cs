@@ -144,6 +144,28 @@ public class MenuUiTests : EngineTest
     }
 
     [Fact]
+    public void TheXOfTheFanMenusCreditsClosesThatCopyAndGivesTheInputBack()
+    {
+        var prefab = new GameObject("Credits");
+        prefab.SetActive(false);
+        var x = Spawn<Button>("X", parent: prefab.transform);
+        x.onClick.AddListener(prefab.AddComponent<CreditsUI>().CloseMenu);
+        var fan = Spawn<FanMenuController>("Fan", f =>
+        {
+            foreach (var n in System.Enum.GetNames(typeof(MenuAction))) Spawn<TextMeshProUGUI>(n, parent: f.transform);
+            f.creditsPrefab = prefab;
+            f.selectionChime = f.confirmationChime = f.gameObject.AddComponent<AudioSource>();
+        });
+        fan.OpenCredits();
+        var copy = Object.FindAnyObjectByType<CreditsUI>();
+        copy.GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.False(copy);
+        Assert.True(prefab);
+        Press("<Keyboard>/w");
+        Assert.Equal(1f, fan.GetComponentsInChildren<TextMeshProUGUI>()[1].alpha);
+    }
+
+    [Fact]
     public void AClickPlaysTheChimeAndPassesTheClickedObject()
     {
         var sound = Spawn<AudioSource>("Confirm");

@@ -109,11 +109,12 @@ public class CombinationLock : MonoBehaviour
             ExecuteVisualUnlock();
 
         // Doors open in the same frame the pan starts, not after it; all doors sharing
-        // targetDoorID open.
+        // targetDoorID open, without a pan of their own while the lock's pan holds the camera.
         foreach (Door targetDoor in Door.allDoors) // Accedi alla lista statica
         {
             if (targetDoor.doorID == targetDoorID)
             {
+                if (enableCameraPan && cameraViewPoint != null) targetDoor.enableCameraPan = false;
                 targetDoor.Open();
             }
         }

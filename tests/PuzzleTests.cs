@@ -54,7 +54,7 @@ public class PuzzleTests : EngineTest, IDisposable
         view.rotation = Quaternion.Euler(0, 90, 0);
         var volume = Spawn<Volume>("Volume");
         var dof = volume.profile.Add<DepthOfField>();
-        var door = Spawn<Door>("Door", d => d.doorID = 3);
+        var door = Spawn<Door>("Door", d => (d.doorID, d.cameraViewPoint) = (3, new GameObject("DoorView").transform));
         var other = Spawn<Door>("Other", d => d.doorID = 4);
         var off = Spawn<Door>("Off", d => d.doorID = 3);
         off.enabled = false;

@@ -45,6 +45,7 @@ public class FanMenuController : MonoBehaviour
         keyboardMove.With("Positive", "<Keyboard>/s");
         keyboardMove.With("Negative", "<Keyboard>/w");
         keyboardMove.With("Positive", "<Gamepad>/dpad/down");
+        keyboardMove.With("Negative", "<Gamepad>/dpad/up");
         keyboardMove.With("Negative", "<Mouse>/scroll/down");
         keyboardMove.With("Positive", "<Mouse>/scroll/up");
 
@@ -247,6 +248,8 @@ public class FanMenuController : MonoBehaviour
     {
         Debug.Log("Starting Game...");
         ChangeSelectionAbs((int)MenuAction.Start);
+        // Input stays off through the fade, so a second confirm starts no second load.
+        navigateAction.Disable();
         StartFadeIn(fadeImage, 1f);
         StartCoroutine(ChangeScene());
     }

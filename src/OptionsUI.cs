@@ -52,14 +52,13 @@ public class OptionsUI : MonoBehaviour
         backAction.AddBinding("<Keyboard>/escape");
 
         backAction.AddBinding("<Gamepad>/buttonEast");
+        // Subscribed once, so enabling again does not call CloseMenu twice per press.
+        backAction.performed += ctx => CloseMenu();
     }
 
     void OnEnable()
     {
         backAction.Enable();
-        // A fresh lambda is added on every enable and never removed; a second enable calls
-        // CloseMenu twice per press.
-        backAction.performed += ctx => CloseMenu();
     }
     void OnDisable()
     {

@@ -175,6 +175,9 @@ public class UIListMenu : MonoBehaviour
     public void StartGame()
     {
         Debug.Log("Starting Game...");
+        // Input stays off through the fade, so a second confirm starts no second load.
+        navigateAction.Disable();
+        selectAction.Disable();
         StartFadeIn(fadeImage, 1.0f);
         StartCoroutine(ChangeScene());
     }

@@ -76,7 +76,7 @@ public class InputTests : EngineTest
         Assert.Equal(5, f.selectionChime.played.Count);
         EngineLoop.Run(1.5f);
         Assert.Equal(315f, f.transform.eulerAngles.z, 1);
-        Keys("w", "w", "upArrow");
+        Keys("w", "<Gamepad>/dpad/up", "upArrow");
         Key("space");
         Lit(f, 0);
         FadesThenLoads(f.fadeImage, "LVL1");

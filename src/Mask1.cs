@@ -124,15 +124,17 @@ public class Mask1 : MonoBehaviour
 
         if (vignette != null && maskVolume != null)
         {
+            // Stops the other vignette fade, so a late fade-out cannot hide the volume of a worn mask.
+            maskVolume.DOKill();
             if (maskOn)
             {
                 maskVolume.gameObject.SetActive(true);
                 // Unscaled update keeps the fade running if the game is paused mid-toggle.
-                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, targetIntensity, 0.4f).SetUpdate(true);
+                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, targetIntensity, 0.4f).SetUpdate(true).SetTarget(maskVolume);
             }
             else
             {
-                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, 0f, 0.3f).SetUpdate(true)
+                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, 0f, 0.3f).SetUpdate(true).SetTarget(maskVolume)
                     .OnComplete(() => maskVolume.gameObject.SetActive(false));
             }
         }
@@ -222,11 +224,14 @@ public class Mask1 : MonoBehaviour
         Transform outline = obj.transform.Find("OutlineMesh");
         if (outline != null)
         {
+            // Renamed so a new outline can be applied while this one fades out.
+            outline.name = "FadingOutline";
             MeshRenderer rend = outline.GetComponent<MeshRenderer>();
             if (rend != null)
             {
-                // The child is destroyed only after fading out; with no renderer it goes at once.
-                rend.material.DOFade(0f, 0.3f).OnComplete(() => Destroy(outline.gameObject));
+                // The child and its material copy are destroyed only after fading out; with no
+                // renderer the child goes at once.
+                rend.material.DOFade(0f, 0.3f).OnComplete(() => { Destroy(rend.material); Destroy(outline.gameObject); });
             }
             else Destroy(outline.gameObject);
         }

@@ -48,7 +48,7 @@ public class Mask3D : MonoBehaviour
         FindTaggedObjects();
         SetInitialState();
 
-        if (GameManager.inst != null && !GameManager.inst.hasMask)
+        if (GameManager.inst == null || !GameManager.inst.hasMask)
         {
             if (mask3DModel) mask3DModel.SetActive(false);
             // Without the mask this component stays disabled, so Update and input never run.
@@ -108,6 +108,8 @@ public class Mask3D : MonoBehaviour
         if (mask3DModel) mask3DModel.transform.DOKill(false);
         // Stops the pending renderer-hide timer so it cannot act on a later toggle.
         if (meshTimerTween != null) meshTimerTween.Kill();
+        // Stops the other vignette fade, so a late fade-out cannot hide the volume of a worn mask.
+        if (maskVolume) maskVolume.DOKill();
 
         if (maskOn)
         {
@@ -132,7 +134,7 @@ public class Mask3D : MonoBehaviour
                 maskVolume.gameObject.SetActive(true);
                 // Assumes the profile held a Vignette whenever maskVolume is set; otherwise
                 // vignette is null here.
-                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, 0.45f, 0.4f).SetUpdate(true);
+                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, 0.45f, 0.4f).SetUpdate(true).SetTarget(maskVolume);
             }
         }
         else
@@ -142,7 +144,7 @@ public class Mask3D : MonoBehaviour
                     .OnComplete(() => mask3DModel.SetActive(false));
                     
             if (maskVolume)
-                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, 0f, 0.3f).SetUpdate(true)
+                DOTween.To(() => vignette.intensity.value, x => vignette.intensity.value = x, 0f, 0.3f).SetUpdate(true).SetTarget(maskVolume)
                     .OnComplete(() => maskVolume.gameObject.SetActive(false));
         }
 
@@ -189,10 +191,12 @@ public class Mask3D : MonoBehaviour
         Transform outline = obj.transform.Find("OutlineMesh");
         if (outline != null)
         {
+            // Renamed so a new outline can be applied while this one fades out.
+            outline.name = "FadingOutline";
             MeshRenderer rend = outline.GetComponent<MeshRenderer>();
             if (rend != null)
             {
-                rend.material.DOFade(0f, 0.3f).SetUpdate(true).OnComplete(() => Destroy(outline.gameObject));
+                rend.material.DOFade(0f, 0.3f).SetUpdate(true).OnComplete(() => { Destroy(rend.material); Destroy(outline.gameObject); });
             }
             else Destroy(outline.gameObject);
         }

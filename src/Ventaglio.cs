@@ -94,6 +94,8 @@ public class Ventaglio : MonoBehaviour
         {
             fanModel.SetActive(true);
             ToggleFanMesh(true);
+            // Kills the last attack's grow, punch and pending shrink, so it cannot hide this one.
+            fanModel.transform.DOKill();
             fanModel.transform.localScale = Vector3.zero; // Partiamo da invisibile
             
             // 1. Animazione di crescita (Scale Up) con "Back" ease per un effetto elastico
@@ -110,7 +112,7 @@ public class Ventaglio : MonoBehaviour
                 { 
                     fanModel.SetActive(false);
                 });
-            });
+            }).SetTarget(fanModel.transform);
         }
 
         // Restarting from zero on each attack lets a new wave replace one already running, and hit

@@ -38,7 +38,7 @@ void Awake()
     void Start()
     {
         // Controllo se il player ha il ventaglio
-        if (GameManager.inst != null && !GameManager.inst.hasFan)
+        if (GameManager.inst == null || !GameManager.inst.hasFan)
         {
             this.enabled = false;
             return;
@@ -53,8 +53,7 @@ void Awake()
 
     void OnAttack()
     {
-        // This reads GameManager.inst without a null check, unlike Start, so an attack needs a
-        // GameManager in the scene.
+        // No null check needed: without a GameManager, Start has disabled this component.
         if (!isReady || !GameManager.inst.CanUseFan()) return;
 
         StartCoroutine(AttackSequence());
@@ -86,9 +85,9 @@ void Awake()
             // the sweep.
             attackSeq.Join(fanModel.transform.DOLocalRotate(new Vector3(0, -sweepAngle - 20, 0), 0.1f));
 
-            // The sweep goes from -sweepAngle to +sweepAngle, 180 degrees with the default 90,
-            // over animationDuration.
-            attackSeq.Append(fanModel.transform.DOLocalRotate(new Vector3(0, sweepAngle, 0), animationDuration, RotateMode.Fast)
+            // The sweep turns forward from the wound-back angle, read as 360 - sweepAngle - 20, to
+            // sweepAngle + 360: 200 degrees with the default 90, over animationDuration.
+            attackSeq.Append(fanModel.transform.DOLocalRotate(new Vector3(0, sweepAngle + 360, 0), animationDuration, RotateMode.FastBeyond360)
                 .SetEase(Ease.OutCubic));
 
             attackSeq.Append(fanModel.transform.DOScale(Vector3.zero, 0.15f).SetEase(Ease.InBack));
@@ -172,6 +171,8 @@ void Awake()
     {
         // 2. Abilitiamo la mappa "Player"
         inputActions.Player.Enable();
+        // A cooldown cut short by deactivation ends here, so the fan is ready again.
+        isReady = true;
     }
 
     void OnDisable()

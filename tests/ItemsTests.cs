@@ -148,6 +148,7 @@ public class ItemsTests : EngineTest, System.IDisposable
         Press(Q);
         Press(Q);
         Press(Q);
+        Run(.3f);
         Assert.True(m.maskOn && Outlines(seen) == 1);
         gm.currentMaskStamina = 0;
         Frame(.1f);
@@ -190,6 +191,11 @@ public class ItemsTests : EngineTest, System.IDisposable
         Press(Click);
         Assert.False(m.enabled || m3.enabled || fan.enabled || fan3.enabled || model.activeSelf || m.maskOn || m3.maskOn || !gm.fanCharged);
         Assert.False(spirit.activeSelf || v.gameObject.activeSelf || m3.objectsToSee[0].activeSelf);
+        GameManager.inst = null;
+        Spawn<Mask3D>("Unmanaged", k => k.objectsToSee = new GameObject[0]);
+        Frame(.1f);
+        Press(Q);
+        Assert.DoesNotContain("Error", log.ToString());
     }
 
     [Fact]
@@ -298,17 +304,17 @@ public class ItemsTests : EngineTest, System.IDisposable
     {
         var gm = GM();
         var model = new GameObject("Model");
-        Trigger(Spawn<Ventaglio3D>("Fan", f => { f.fanModel = model; f.sweepAngle = 60; }), Vector3.zero);
+        var fan = Trigger(Spawn<Ventaglio3D>("Fan", f => f.fanModel = model), Vector3.zero);
         var foe = Body("enemy", 0, new Vector3(3, 0, 4));
         Frame(.1f);
         Press(Click);
         Assert.False(gm.fanCharged);
         var t = model.transform;
-        Assert.InRange(t.localEulerAngles.y, 279, 301);
+        Assert.InRange(t.localEulerAngles.y, 249, 271);
         var push = new Vector3(.09f, .075f, .12f);
         Near(push, foe.linearVelocity);
-        Run(.6f);
-        Assert.Equal(60, t.localEulerAngles.y, 1);
+        for (int i = 0; i < 36; i++) { Frame(1 / 60f); Assert.True(Mathf.Abs(t.localEulerAngles.y - 180) > 45); }
+        Assert.Equal(90, t.localEulerAngles.y, 1);
         Near(push, foe.linearVelocity);
         gm.fanCharged = true;
         Press(Click);
@@ -317,5 +323,11 @@ public class ItemsTests : EngineTest, System.IDisposable
         Press(Click);
         Assert.False(gm.fanCharged);
         Near(push * 2, foe.linearVelocity);
+        gm.fanCharged = true;
+        fan.gameObject.SetActive(false);
+        Frame(.1f);
+        fan.gameObject.SetActive(true);
+        Press(Click);
+        Assert.False(gm.fanCharged);
     }
 }

@@ -4,14 +4,14 @@ using UnityEngine.UI;
 public class UISmoothAutoScroll : MonoBehaviour
 {
     public ScrollRect scrollRect;
-    public float scrollSpeed = 0.05f; // Velocit√† molto lenta
+    public float scrollSpeed = 0.05f; // Velocità molto lenta
     public bool isMoving = true;
 
     void Update()
     {
         if (isMoving && scrollRect != null)
         {
-            // Scorre verso il basso (0 √® il fondo)
+            // Scorre verso il basso (0 è il fondo)
             scrollRect.verticalNormalizedPosition -= scrollSpeed * Time.deltaTime;
             
             // Blocca quando arriva al fondo

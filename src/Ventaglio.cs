@@ -81,13 +81,13 @@ public class Ventaglio : MonoBehaviour
     public void OnAttack()
     {
         // --- SICUREZZA RESOURCE CHECK  ---
-        // Se non c'√® il GameManager o il ventaglio √® scarico, interrompiamo subito.
+        // Se non c'è il GameManager o il ventaglio è scarico, interrompiamo subito.
         if (GameManager.inst == null || !GameManager.inst.CanUseFan())  return;
 
         // --- DEBUG 1: Verificare quanti nemici stiamo colpendo realmente ---
         Debug.Log("<color=yellow>Ventaglio: Attacco eseguito! Nemici attualmente nel trigger: </color>" + enemiesInRange.Count);
 
-        // Se siamo qui, c'√® carica. Spendiamola!
+        // Se siamo qui, c'è carica. Spendiamola!
         GameManager.inst.UseFan();
             
         if (fanModel != null)

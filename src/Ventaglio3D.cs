@@ -99,10 +99,10 @@ void Awake()
         StartCoroutine(PlayWaveEffect());
 
         // --- IL COOLDOWN CHE VOLEVI ---
-        // Aspetta qui finch√© l'animazione non √® pronta per un nuovo colpo
+        // Aspetta qui finché l'animazione non è pronta per un nuovo colpo
         yield return new WaitForSeconds(attackCooldown);
         
-        isReady = true; // Ora il ventaglio √® di nuovo pronto!
+        isReady = true; // Ora il ventaglio è di nuovo pronto!
         Debug.Log("<color=cyan>Ventaglio pronto!</color>");
     }
 

@@ -41,7 +41,7 @@ public class Door : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        // 2. Trova l'effetto Depth of Field all'interno del Volume
+        // Trova l'effetto Depth of Field all'interno del Volume
         if (globalVolume != null && globalVolume.profile.TryGet(out DepthOfField depthOfField))
         {
             dof = depthOfField;

@@ -90,7 +90,7 @@ public class FanMenuController : MonoBehaviour
     {
         float input = context.ReadValue<float>();
 
-        // 2. Improved Button Check: Check the control name directly
+        // Button check: check the control name directly
         if (context.control.name == "space" || context.control.name == "buttonSouth")
         {
             confirmationChime.Play();
@@ -106,7 +106,7 @@ public class FanMenuController : MonoBehaviour
             return; // Stop here so we don't trigger selection change
         }
 
-        // 3. Selection Change Logic
+        // Selection change logic
         if (input > 0)
         {
             ChangeSelection(1);
@@ -137,7 +137,7 @@ public class FanMenuController : MonoBehaviour
         menuLabels[currentIndex].alpha =1f;
     }
 
-    // Added an absolute selector (useful for Prefab or UI clicks)
+    // An absolute selector (useful for Prefab or UI clicks)
     public void ChangeSelectionAbs(int index) 
     {
 
@@ -161,7 +161,7 @@ public class FanMenuController : MonoBehaviour
 
     void Update()
     {
-        // 2. Smoothly apply the rotation
+        // Smoothly apply the rotation
         ApplyRotation();
     }
 
@@ -263,14 +263,14 @@ public class FanMenuController : MonoBehaviour
 
     private void HandleOptionsClosed()
     {
-        // 3. This is called by the OptionsUI "On Close" event
+        // This is called by the OptionsUI "On Close" event
         navigateAction.Enable();
         Debug.Log("Fan Menu is now active again.");
     }
 
     private void HandleCreditsClosed()
     {
-        // 3. This is called by the CreditsUI "On Close" event
+        // This is called by the CreditsUI "On Close" event
         navigateAction.Enable();
         Debug.Log("Fan Menu is now active again.");
     }

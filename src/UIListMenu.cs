@@ -192,12 +192,12 @@ public class UIListMenu : MonoBehaviour
             GameObject instance = Instantiate(optionsMenuPrefab);
             Debug.Log("Instantiated Options Menu Prefab.");
 
-            // 2. Get the Script
+            // Get the Script
             OptionsUI logic = instance.GetComponent<OptionsUI>();
             
             if (logic != null)
             {
-                // 3. Subscribe to the close event
+                // Subscribe to the close event
                 // This ensures that when Options is closed, we run the restore logic
                 logic.OnOptionsClosed += HandleOptionsClosed;
             }
@@ -248,11 +248,11 @@ public class UIListMenu : MonoBehaviour
 
     void HandleOptionsClosed()
     {
-        // 1. Restore Inputs (Control back to Fan Menu)
+        // Restore Inputs (control back to the list menu)
         navigateAction.Enable();
         selectAction.Enable();
 
-        // 4. FOCUS RESTORATION (Interactivity)
+        // FOCUS RESTORATION (Interactivity)
         // Only now do we let the user click/navigate again.
         
         Debug.Log($"Fan Menu is now active again.");
@@ -260,11 +260,11 @@ public class UIListMenu : MonoBehaviour
 
     void HandleCreditsClosed()
     {
-        // 1. Restore Inputs (Control back to Fan Menu)
+        // Restore Inputs (control back to the list menu)
         navigateAction.Enable();
         selectAction.Enable();
 
-        // 4. FOCUS RESTORATION (Interactivity)
+        // FOCUS RESTORATION (Interactivity)
         // Only now do we let the user click/navigate again.
         
         Debug.Log($"Fan Menu is now active again.");

@@ -33,27 +33,27 @@ public class Ventaglio : MonoBehaviour
 
     private void Awake()
     {
-        // 5. Inizializza InputActions
+        // Inizializza InputActions
         inputActions = new InputSystem_Actions();
-        // 1. Colleghiamo l'Action al nostro metodo OnAttack
+        // Colleghiamo l'Action al nostro metodo OnAttack
         // .performed scatta quando premi il tasto (o grilletto)
         inputActions.Player.Attack.performed += ctx => OnAttack();
     }
     void OnEnable()
     {
-        // 2. Abilitiamo la mappa "Player"
+        // Abilitiamo la mappa "Player"
         inputActions.Player.Enable();
     }
 
     void OnDisable()
     {
-        // 3. Disabilitiamo la mappa quando il menu o lo script viene spento
+        // Disabilitiamo la mappa quando il menu o lo script viene spento
         inputActions.Player.Disable();
     }
 
     void Start()
     {
-        // 6. Controllo se il player ha il ventaglio
+        // Controllo se il player ha il ventaglio
         if (GameManager.inst != null)
         {
             // Start runs after OnEnable, so the input map is already enabled; disabling here calls
@@ -77,14 +77,14 @@ public class Ventaglio : MonoBehaviour
         if (fanModel != null) ToggleFanMesh(false);
     }
 
-    // 4. Metodo chiamato in automatico dal sistema di Input
+    // Metodo chiamato in automatico dal sistema di Input
     public void OnAttack()
     {
         // --- SICUREZZA RESOURCE CHECK  ---
         // Se non c'è il GameManager o il ventaglio è scarico, interrompiamo subito.
         if (GameManager.inst == null || !GameManager.inst.CanUseFan())  return;
 
-        // --- DEBUG 1: Verificare quanti nemici stiamo colpendo realmente ---
+        // --- DEBUG: Verificare quanti nemici stiamo colpendo realmente ---
         Debug.Log("<color=yellow>Ventaglio: Attacco eseguito! Nemici attualmente nel trigger: </color>" + enemiesInRange.Count);
 
         // Se siamo qui, c'è carica. Spendiamola!
@@ -169,7 +169,7 @@ public class Ventaglio : MonoBehaviour
                     {
                         if (!enemiesHitThisWave.Contains(rb))
                         {
-                            // --- DEBUG 2: Conferma dell'impatto sul nemico ---
+                            // --- DEBUG: Conferma dell'impatto sul nemico ---
                             Debug.Log("<color=red>Ventaglio: NEMICO COLPITO -> </color>" + rb.gameObject.name);
 
                             ApplyKnockback(rb);
@@ -221,7 +221,7 @@ public class Ventaglio : MonoBehaviour
             if (rb != null && !enemiesInRange.Contains(rb))
             {
                 enemiesInRange.Add(rb);
-                // --- DEBUG 4: Popup ingresso zona ---
+                // --- DEBUG: Popup ingresso zona ---
                 Debug.Log("<color=green>Ventaglio: Nemico entrato nel range: </color>" + other.gameObject.name);
             }
         }
@@ -235,7 +235,7 @@ public class Ventaglio : MonoBehaviour
             if (rb != null && enemiesInRange.Contains(rb))
             {
                 enemiesInRange.Remove(rb);
-                // --- DEBUG 5: Popup uscita zona ---
+                // --- DEBUG: Popup uscita zona ---
                 Debug.Log("<color=white>Ventaglio: Nemico uscito dal range: </color>" + other.gameObject.name);
             }
         }

@@ -29,9 +29,9 @@ public class Ventaglio3D : MonoBehaviour
 
 void Awake()
     {
-        // 5. Inizializza InputActions
+        // Inizializza InputActions
         inputActions = new InputSystem_Actions();
-        // 1. Colleghiamo l'Action al nostro metodo OnAttack
+        // Colleghiamo l'Action al nostro metodo OnAttack
         // .performed scatta quando premi il tasto (o grilletto)
         inputActions.Player.Attack.performed += ctx => OnAttack();
     }
@@ -169,7 +169,7 @@ void Awake()
 
     void OnEnable()
     {
-        // 2. Abilitiamo la mappa "Player"
+        // Abilitiamo la mappa "Player"
         inputActions.Player.Enable();
         // A cooldown cut short by deactivation ends here, so the fan is ready again.
         isReady = true;
@@ -177,7 +177,7 @@ void Awake()
 
     void OnDisable()
     {
-        // 3. Disabilitiamo la mappa quando il menu o lo script viene spento
+        // Disabilitiamo la mappa quando il menu o lo script viene spento
         inputActions.Player.Disable();
     }
 }

@@ -186,9 +186,9 @@ public class FanMenuController : MonoBehaviour
 
     public void OpenOptions()
     {
-        if (currentIndex != 1)
+        if (currentIndex != (int)MenuAction.Options)
         {
-            ChangeSelectionAbs(1);
+            ChangeSelectionAbs((int)MenuAction.Options);
         }
         if (optionsMenuPrefab != null) 
         {
@@ -213,10 +213,10 @@ public class FanMenuController : MonoBehaviour
 
     public void OpenCredits()
     {
-        ChangeSelectionAbs(2);
-        if (currentIndex != 2)
+        ChangeSelectionAbs((int)MenuAction.Credits);
+        if (currentIndex != (int)MenuAction.Credits)
         {
-            ChangeSelectionAbs(2);
+            ChangeSelectionAbs((int)MenuAction.Credits);
         }
         if (creditsPrefab != null) 
         {
@@ -257,7 +257,7 @@ public class FanMenuController : MonoBehaviour
     public void QuitGame()
     {
         Debug.Log("Quitting Game...");
-        ChangeSelectionAbs(3);
+        ChangeSelectionAbs((int)MenuAction.Quit);
         Application.Quit();
     }
 

@@ -153,14 +153,14 @@ public class UIListMenu : MonoBehaviour
 
     void ExecuteAction()
     {
-        // The case numbers match the child order of the list and the itemIndex values set on the
-        // hover handlers.
-        switch (selectedIndex)
+        // The MenuAction values match the child order of the list and the itemIndex values set on
+        // the hover handlers.
+        switch ((MenuAction)selectedIndex)
         {
-            case 0: StartGame(); break;
-            case 1: OpenOptions(); break;
-            case 2: OpenCredits(); break;
-            case 3: QuitGame(); break;
+            case MenuAction.Start: StartGame(); break;
+            case MenuAction.Options: OpenOptions(); break;
+            case MenuAction.Credits: OpenCredits(); break;
+            case MenuAction.Quit: QuitGame(); break;
         }
     }
 

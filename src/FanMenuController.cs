@@ -39,15 +39,15 @@ public class FanMenuController : MonoBehaviour
         navigateAction = new InputAction("Navigate");
 
         // Keyboard (Arrows OR W/S), D-Pad and Mouse Wheel in one composite
-        var keyboardMove = navigateAction.AddCompositeBinding("1DAxis");
-        keyboardMove.With("Positive", "<Keyboard>/downArrow");
-        keyboardMove.With("Negative", "<Keyboard>/upArrow");
-        keyboardMove.With("Positive", "<Keyboard>/s");
-        keyboardMove.With("Negative", "<Keyboard>/w");
-        keyboardMove.With("Positive", "<Gamepad>/dpad/down");
-        keyboardMove.With("Negative", "<Gamepad>/dpad/up");
-        keyboardMove.With("Negative", "<Mouse>/scroll/down");
-        keyboardMove.With("Positive", "<Mouse>/scroll/up");
+        var navigateAxis = navigateAction.AddCompositeBinding("1DAxis");
+        navigateAxis.With("Positive", "<Keyboard>/downArrow");
+        navigateAxis.With("Negative", "<Keyboard>/upArrow");
+        navigateAxis.With("Positive", "<Keyboard>/s");
+        navigateAxis.With("Negative", "<Keyboard>/w");
+        navigateAxis.With("Positive", "<Gamepad>/dpad/down");
+        navigateAxis.With("Negative", "<Gamepad>/dpad/up");
+        navigateAxis.With("Negative", "<Mouse>/scroll/down");
+        navigateAxis.With("Positive", "<Mouse>/scroll/up");
 
         var select = navigateAction.AddBinding("<Keyboard>/space");
         // The confirm buttons share this action but read as zero, so they never move the
@@ -225,10 +225,10 @@ public class FanMenuController : MonoBehaviour
 
             // 2. Instantiate and get the UI script
             GameObject newMenu = Instantiate(creditsPrefab);
-            CreditsUI settings = newMenu.GetComponent<CreditsUI>();
-            if (settings != null)
+            CreditsUI credits = newMenu.GetComponent<CreditsUI>();
+            if (credits != null)
             {
-                settings.OnCreditsClosed += HandleCreditsClosed;
+                credits.OnCreditsClosed += HandleCreditsClosed;
             }
             else
             {

@@ -202,13 +202,13 @@ public class Mask3D : MonoBehaviour
         }
     }
 
-    private void ToggleMesh(bool s)
+    private void ToggleMesh(bool state)
     {
         if (mask3DModel == null) return;
         
         // Only renderers are toggled; the model object stays active so its tweens keep running.
         var renderers = mask3DModel.GetComponentsInChildren<Renderer>();
-        foreach (var r in renderers) r.enabled = s;
+        foreach (var r in renderers) r.enabled = state;
     }
 
     private void OnEnable() => inputActions.Player.Enable();

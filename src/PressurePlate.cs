@@ -46,8 +46,8 @@ public class PressurePlate : MonoBehaviour
         // 3. Usiamo CompareTag di Unity (molto più pulito di string.Contains)
         if (other.CompareTag(targetTag)) 
         {
-            PuzzleObject ps = other.GetComponent<PuzzleObject>();
-            if (ps != null && ps.objectID == plateID)
+            PuzzleObject puzzleObject = other.GetComponent<PuzzleObject>();
+            if (puzzleObject != null && puzzleObject.objectID == plateID)
             {
                 ActivatePlate(other.gameObject);
             }

@@ -57,7 +57,7 @@ public class PickupItem : MonoBehaviour, IInteractable
         // Jump, spin and scale all run in parallel over the same 0.6 s.
         s.Join(transform.DOJump(targetParent.position, 1.5f, 1, 0.6f).SetEase(Ease.OutBack));
 
-        float finalRotationY = isMask ? 0f : 0f;
+        float finalRotationY = 0f;
         s.Join(transform.DORotate(new Vector3(0, 360 + finalRotationY, 0), 0.6f, RotateMode.FastBeyond360));
 
         s.Join(transform.DOScale(targetParent.localScale, 0.6f));

@@ -10,7 +10,7 @@ public class PressurePlate : MonoBehaviour
 {
     [Header("Configurazione")]
     public int plateID; 
-    public string targetTag = "Object"; // Tag aggiunto: solo questo attiverà la piastra
+    public string targetTag = "Object"; // Solo questo tag attiverà la piastra
     public float animationDuration = 0.5f;
     public Transform snapPoint;
 
@@ -43,7 +43,7 @@ public class PressurePlate : MonoBehaviour
             if (!maskScript.maskOn) return; 
         }
 
-        // 3. Usiamo CompareTag di Unity (molto più pulito di string.Contains)
+        // 3. Usiamo CompareTag di Unity
         if (other.CompareTag(targetTag)) 
         {
             PuzzleObject puzzleObject = other.GetComponent<PuzzleObject>();

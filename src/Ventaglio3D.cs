@@ -10,7 +10,7 @@ public class Ventaglio3D : MonoBehaviour
     public GameObject fanModel;
     public Renderer scannerRenderer; // Il cerchio nel VFX
     
-    [SerializeField]  // Assicurati di avere [SerializeField] se non vuoi renderlo pubblico
+    [SerializeField]
     private string shaderParameterName = "_AnimTime";
 
     [Header("Timing e Cooldown")]
@@ -98,7 +98,7 @@ void Awake()
         // Avvia la parte fisica (Onda + Spinta)
         StartCoroutine(PlayWaveEffect());
 
-        // --- IL COOLDOWN CHE VOLEVI ---
+        // --- IL COOLDOWN ---
         // Aspetta qui finché l'animazione non è pronta per un nuovo colpo
         yield return new WaitForSeconds(attackCooldown);
         
@@ -112,7 +112,7 @@ void Awake()
         // A new set is made for each wave, so overlapping waves track their hits separately.
         HashSet<Rigidbody> hitThisWave = new HashSet<Rigidbody>();
     
-        // Mentre dura l'animazione del tuo script originale...
+        // Mentre dura l'animazione...
         while (elapsed < animationDuration)
         {
             elapsed += Time.deltaTime;
@@ -120,7 +120,7 @@ void Awake()
     
             if (scannerMat != null)
             {
-                // Usiamo il tuo parametro esatto dello shader
+                // Usiamo il parametro dello shader
                 scannerMat.SetFloat(shaderParameterName, t);
             }
 
@@ -140,7 +140,7 @@ void Awake()
             yield return null;
         }
     
-        // Reset del parametro shader alla fine, proprio come facevi tu
+        // Reset del parametro shader alla fine
         if (scannerMat != null)
         {
             scannerMat.SetFloat(shaderParameterName, 0f);

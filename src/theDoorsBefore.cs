@@ -7,7 +7,7 @@ using UnityEngine;
 public class theDoorsBefore : MonoBehaviour
 {
     [Header("Assegna qui tutti i componenti Animator delle porte")]
-    public Animator[] doorAnimators; // Usiamo un array invece di una singola variabile
+    public Animator[] doorAnimators;
 
     private bool hasTriggered = false;
 
